@@ -254,7 +254,7 @@ public class DictionaryManager
     /// <summary>
     /// 获取词库统计信息
     /// </summary>
-    public (int TotalCount, int TotalUseCount) GetStatistics()
+    public (int Count, int Usage) GetStatistics()
     {
         // Sum uses checked int arithmetic in LINQ, so a total above int.MaxValue throws
         // OverflowException instead of wrapping.

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TelteNia
+{
+    public partial class App : Application
+    {
+    }
+}
