@@ -933,7 +933,7 @@ namespace TelteNia
             }
         }
 
-        private string GetKeyString(KeyEventArgs e)
+        internal static string GetKeyString(KeyEventArgs e)
         {
             Key key = e.Key;
             ModifierKeys modifiers = Keyboard.Modifiers;
@@ -969,7 +969,7 @@ namespace TelteNia
             return result;
         }
 
-        private string GetKeyDisplayName(Key key)
+        internal static string GetKeyDisplayName(Key key)
         {
             return key switch
             {
