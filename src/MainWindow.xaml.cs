@@ -73,7 +73,7 @@ namespace TelteNia
 
                 // 添加键盘事件处理
                 MouseDown += MainWindow_MouseDown;
-                KeyDown += MainWindow_KeyDown;
+                PreviewKeyDown += MainWindow_KeyDown;
                 StateChanged += MainWindow_StateChanged;
                 Closing += MainWindow_Closing;
                 
@@ -1141,6 +1141,8 @@ namespace TelteNia
         {
             try
             {
+                // 划词写回原剪切板内容，暂停监听，避免把它当作新复制的文字翻译
+                clipboardMonitor?.PauseMonitoring(1.0);
                 LogMessage($"划词翻译检测到文本: {selectedText.Substring(0, Math.Min(50, selectedText.Length))}...");
                 
                 // 检测选择文本语言
@@ -1572,6 +1574,9 @@ namespace TelteNia
                 {
                     LogMessage("设置要求窗口置顶");
                     Topmost = true;
+                    isTopMost = true;
+                    TopMostButton.Content = "📍";
+                    TopMostButton.ToolTip = Application.Current.Resources["TooltipUnpin"]?.ToString() ?? "取消置顶";
                 }
 
                 // 应用窗口透明度
@@ -1817,13 +1822,13 @@ namespace TelteNia
             {
                 { "中文", new[] { "中文", "中文（简体）", "中文（繁体）", "Chinese" } },
                 { "English", new[] { "English", "英语", "英文" } },
-                { "日本語", new[] { "日本語", "日语", "Japanese" } },
-                { "한국어", new[] { "한국어", "韩语", "Korean" } },
+                { "日本語", new[] { "日本語", "日语", "日文", "Japanese" } },
+                { "한국어", new[] { "한국어", "韩语", "韩文", "Korean" } },
                 { "العربية", new[] { "العربية", "阿拉伯语", "Arabic" } },
-                { "Русский", new[] { "Русский", "俄语", "Russian" } },
-                { "Français", new[] { "Français", "法语", "French" } },
-                { "Deutsch", new[] { "Deutsch", "德语", "German" } },
-                { "Español", new[] { "Español", "西班牙语", "Spanish" } },
+                { "Русский", new[] { "Русский", "俄语", "俄文", "Russian" } },
+                { "Français", new[] { "Français", "法语", "法文", "French" } },
+                { "Deutsch", new[] { "Deutsch", "德语", "德文", "German" } },
+                { "Español", new[] { "Español", "西班牙语", "西班牙文", "Spanish" } },
                 { "Italiano", new[] { "Italiano", "意大利语", "Italian" } }
             };
 

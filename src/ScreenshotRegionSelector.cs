@@ -78,7 +78,7 @@ namespace TelteNia
         /// </summary>
         private void Canvas_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed)
+            if (e.ChangedButton == MouseButton.Left)
             {
                 _isSelecting = true;
                 _startPoint = e.GetPosition(this);
@@ -96,7 +96,7 @@ namespace TelteNia
                 // 捕获鼠标
                 CaptureMouse();
             }
-            else if (e.RightButton == MouseButtonState.Pressed)
+            else if (e.ChangedButton == MouseButton.Right)
             {
                 // 右键取消
                 DialogResult = false;
