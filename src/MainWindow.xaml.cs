@@ -1137,6 +1137,11 @@ namespace TelteNia
         /// </summary>
         public bool IsClipboardMonitoring => clipboardMonitor?.IsMonitoring == true;
 
+        /// <summary>
+        /// 程序正在使用的词库
+        /// </summary>
+        public DictionaryManager DictionaryManager => dictionaryManager;
+
         private void OnWordSelectionTextChanged(string selectedText)
         {
             try

@@ -415,7 +415,7 @@ namespace TelteNia
         {
             try
             {
-                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 string folder = Path.Combine(appDataPath, "MibeTraTranslator");
                 // The folder is created first so explorer opens it even on a first run, before any
                 // file has been written.
@@ -446,6 +446,7 @@ namespace TelteNia
                 // the real Run entry rather than the default.
                 settings = new Settings();
                 InitializeUI();
+                SetupHotkeyTextBoxes();
                 SaveSettings();
                 UpdateStatus("所有设置已重置", false);
             }
@@ -823,7 +824,7 @@ namespace TelteNia
                     try
                     {
                         // 使用DictionaryManager导入词库
-                        var dictionaryManager = new DictionaryManager();
+                        var dictionaryManager = ((MainWindow)Owner).DictionaryManager;
                         // Per the confirmation text, the import merges entries: existing words are
                         // kept and matching entries are updated.
                         bool importSuccess = await dictionaryManager.ImportDictionary(tempPath);
@@ -935,7 +936,7 @@ namespace TelteNia
 
         internal static string GetKeyString(KeyEventArgs e)
         {
-            Key key = e.Key;
+            Key key = e.Key == Key.System ? e.SystemKey : e.Key;
             ModifierKeys modifiers = Keyboard.Modifiers;
             
             // 排除单独的修饰键
