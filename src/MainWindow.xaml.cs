@@ -637,8 +637,9 @@ namespace TelteNia
 
                 // While this await is pending, the text box can change and another translation can
                 // start. The result is written to the box as it stands when each call finishes,
-                // and the source text read for AddEntry below is read after the await.
-                var result = await translator.TranslateAsync(SourceTextBox.Text, sourceLanguage, targetLanguage);
+                // so the text that was sent is kept for AddEntry below.
+                var sourceText = SourceTextBox.Text;
+                var result = await translator.TranslateAsync(sourceText, sourceLanguage, targetLanguage);
                 ResultTextBox.Text = result;
                 
                 var completeMsg = Application.Current.Resources["StatusAiTranslationComplete"]?.ToString() ?? "AI翻译完成";
@@ -657,10 +658,10 @@ namespace TelteNia
                 {
                     try
                     {
-                        // The entry is keyed on the text box content as it is now, which may
-                        // differ from the text that was sent if the user typed during the await.
-                        dictionaryManager.AddEntry(SourceTextBox.Text, result, sourceLanguage, targetLanguage);
-                        LogMessage($"自动加入词库: {SourceTextBox.Text} -> {result}");
+                        // The entry is keyed on the text that was sent, even if the user typed
+                        // during the await.
+                        dictionaryManager.AddEntry(sourceText, result, sourceLanguage, targetLanguage);
+                        LogMessage($"自动加入词库: {sourceText.Length} 个字符");
                     }
                     catch (Exception ex)
                     {
@@ -1029,9 +1030,9 @@ namespace TelteNia
         {
             try
             {
-                // Only the first 50 characters are logged. Math.Min keeps Substring in range for
-                // shorter text, but a null text would throw here and be caught below.
-                LogMessage($"剪切板内容变化: {text.Substring(0, Math.Min(50, text.Length))}...");
+                // Only the length is logged, never the copied text itself. A null text would throw
+                // here and be caught below.
+                LogMessage($"剪切板内容变化: {text.Length} 个字符");
                 
                 // 仅在主窗口可见时处理剪切板内容
                 if (this.IsVisible && this.WindowState != WindowState.Minimized)
@@ -1148,7 +1149,7 @@ namespace TelteNia
             {
                 // 划词写回原剪切板内容，暂停监听，避免把它当作新复制的文字翻译
                 clipboardMonitor?.PauseMonitoring(1.0);
-                LogMessage($"划词翻译检测到文本: {selectedText.Substring(0, Math.Min(50, selectedText.Length))}...");
+                LogMessage($"划词翻译检测到文本: {selectedText.Length} 个字符");
                 
                 // 检测选择文本语言
                 string detectedLanguage = DetectLanguage(selectedText);
