@@ -9,6 +9,8 @@ public class DictionaryManager
 {
     private readonly string dictionaryPath;
     private readonly List<DictionaryEntry> entries;
+    // Set when dictionary.json could be neither read nor copied aside; nothing is then saved over it.
+    private bool fileUnreadable;
 
     public DictionaryManager()
     {
@@ -65,11 +67,13 @@ public class DictionaryManager
         if (sourceText.Length <= 50) // 只对较短的文本进行模糊匹配
         {
             // Partial matching returns the first entry in list order whose source text appears
-            // anywhere inside the input, not the longest or best one. With the seeded data, "Hi
-            // there" is checked against entries in order, and any earlier short entry contained in
-            // the input wins, so a short word can shadow a longer phrase that also fits.
+            // inside the input as whole words, not inside another word ("Hi" is not found in
+            // "This"), and not the longest or best one. With the seeded data, "Hi there" is
+            // checked against entries in order, and any earlier short entry contained in the input
+            // wins, so a short word can shadow a longer phrase that also fits.
             var fuzzyEntry = entries.FirstOrDefault(e =>
                 sourceText.Trim().Contains(e.SourceText.Trim(), StringComparison.OrdinalIgnoreCase) &&
+                System.Text.RegularExpressions.Regex.IsMatch(sourceText, $@"(?<![\p{{L}}\p{{N}}]){System.Text.RegularExpressions.Regex.Escape(e.SourceText.Trim())}(?![\p{{L}}\p{{N}}])", System.Text.RegularExpressions.RegexOptions.IgnoreCase) &&
                 string.Equals(e.SourceLanguage, sourceLanguage, StringComparison.OrdinalIgnoreCase) &&
                 string.Equals(e.TargetLanguage, targetLanguage, StringComparison.OrdinalIgnoreCase)
             );
@@ -138,18 +142,17 @@ public class DictionaryManager
     public bool RemoveEntry(string sourceText, string sourceLanguage, string targetLanguage)
     {
         // Unlike lookup and add, removal compares source text without trimming, so an entry is
-        // found only when the passed text equals the stored trimmed text apart from case. Only the
-        // first matching entry is removed; any others with the same key remain.
-        var entry = entries.FirstOrDefault(e =>
+        // found only when the passed text equals the stored trimmed text apart from case. Every
+        // entry with that key is removed, so a duplicate cannot keep answering lookups.
+        var removed = entries.RemoveAll(e =>
             string.Equals(e.SourceText, sourceText, StringComparison.OrdinalIgnoreCase) &&
             string.Equals(e.SourceLanguage, sourceLanguage, StringComparison.OrdinalIgnoreCase) &&
             string.Equals(e.TargetLanguage, targetLanguage, StringComparison.OrdinalIgnoreCase)
         );
 
         // Returns false and leaves the file untouched when nothing matches.
-        if (entry != null)
+        if (removed > 0)
         {
-            entries.Remove(entry);
             SaveDictionary();
             return true;
         }
@@ -193,6 +196,8 @@ public class DictionaryManager
     {
         // Failures are only written to debug output; callers never learn that a save failed, and
         // the in-memory list stays ahead of the file.
+        if (fileUnreadable)
+            return;
         try
         {
             var dir = Path.GetDirectoryName(dictionaryPath);
@@ -246,8 +251,17 @@ public class DictionaryManager
         {
             System.Diagnostics.Debug.WriteLine($"加载词库失败: {ex.Message}");
             // A corrupt file empties the list, so the constructor then seeds defaults and the next
-            // save overwrites the unreadable file.
+            // save overwrites the unreadable file, which is first copied to dictionary.json.bak.
+            // A file that cannot even be copied, such as a locked one, is never saved over.
             entries.Clear();
+            try
+            {
+                File.Copy(dictionaryPath, dictionaryPath + ".bak", true);
+            }
+            catch
+            {
+                fileUnreadable = true;
+            }
         }
     }
 

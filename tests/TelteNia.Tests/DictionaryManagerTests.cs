@@ -19,12 +19,13 @@ public class DictionaryManagerTests : TempHome
     }
 
     [Fact]
-    public void PartialMatchOnlyForShortInputAndNoMatchGivesNull()
+    public void PartialMatchOnlyForAWholeWordInShortInputAndNoMatchGivesNull()
     {
         var glossary = new DictionaryManager();
         glossary.AddEntry("zyxwv", "测试", Ja, Zh);
 
         Assert.Equal("测试", glossary.FindTranslation("abc zyxwv def", Ja, Zh));
+        Assert.Null(glossary.FindTranslation("abczyxwvdef", Ja, Zh));
         Assert.Null(glossary.FindTranslation("zyxwv" + new string('x', 46), Ja, Zh));
         Assert.Null(glossary.FindTranslation("nothing here", Ja, Zh));
         Assert.Null(glossary.FindTranslation("zyxwv", Zh, Ja));
@@ -104,7 +105,7 @@ public class DictionaryManagerTests : TempHome
     }
 
     [Fact]
-    public void ACorruptGlossaryFileIsReplacedByTheDefaults()
+    public void ACorruptGlossaryFileIsKeptAsBakAndReplacedByTheDefaults()
     {
         var file = Path.Combine(Home, "MibeTraTranslator", "dictionary.json");
         Directory.CreateDirectory(Path.GetDirectoryName(file)!);
@@ -113,6 +114,8 @@ public class DictionaryManagerTests : TempHome
         var glossary = new DictionaryManager();
 
         Assert.Equal("你好", glossary.FindTranslation("Hello", "英文", "中文"));
+        Assert.Equal("chamfer", glossary.FindTranslation("倒角", "中文", "英文"));
         Assert.Equal(glossary.GetStatistics().Count, new DictionaryManager().GetStatistics().Count);
+        Assert.Equal("{ not json", File.ReadAllText(file + ".bak"));
     }
 }
