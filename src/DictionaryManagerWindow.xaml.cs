@@ -133,6 +133,14 @@ namespace TelteNia
                     {
                         // 添加或更新词库条目
                         dictionaryManager.AddEntry(result.SourceText, result.TargetText, result.SourceLanguage, result.TargetLanguage);
+                        // AddEntry files an edit under its new key. If the source text or a
+                        // language changed, the entry under the old key is removed too, unless a
+                        // blank text kept AddEntry from adding anything.
+                        if (entry != null && !string.IsNullOrWhiteSpace(result.SourceText) && !string.IsNullOrWhiteSpace(result.TargetText) &&
+                            !(string.Equals(entry.SourceText.Trim(), result.SourceText.Trim(), StringComparison.OrdinalIgnoreCase) && entry.SourceLanguage == result.SourceLanguage && entry.TargetLanguage == result.TargetLanguage))
+                        {
+                            dictionaryManager.RemoveEntry(entry.SourceText, entry.SourceLanguage, entry.TargetLanguage);
+                        }
                         // This reload uses GetAllEntries, so after a change the grid shows every
                         // entry even if the search box still holds a filter term.
                         LoadDictionaryEntries();
