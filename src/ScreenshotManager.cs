@@ -191,15 +191,17 @@ namespace TelteNia
                     {
                         // 裁剪选定区域
                         var region = selector.SelectedRegion.Value;
-                        // The region is in virtual-screen coordinates while the bitmap starts at
-                        // 0, so the two match only when the virtual origin is 0,0.
-                        var croppedBitmap = CropBitmap(fullScreenBitmap, region);
+                        // The region is in virtual-screen pixels while the capture starts at the
+                        // virtual origin, so the crop is shifted by that origin.
+                        var croppedBitmap = CropBitmap(fullScreenBitmap, new System.Windows.Int32Rect(
+                            region.X - SystemInformation.VirtualScreen.Left, region.Y - SystemInformation.VirtualScreen.Top, region.Width, region.Height));
 
                         // 创建截图窗口
                         var croppedSource = ConvertToBitmapSource(croppedBitmap);
                         // The crop opens at the selection's position so it appears to float in
-                        // place.
-                        var screenshotWindow = new ScreenshotImageWindow(croppedSource, region.X, region.Y);
+                        // place; the window is placed in device-independent units, not pixels.
+                        var dpi = System.Windows.Media.VisualTreeHelper.GetDpi(selector);
+                        var screenshotWindow = new ScreenshotImageWindow(croppedSource, region.X / dpi.DpiScaleX, region.Y / dpi.DpiScaleY);
                         screenshotWindow.Show();
 
                         // 清理资源

@@ -60,10 +60,12 @@ namespace TelteNia
             WindowState = WindowState.Normal; // 先设置为Normal状态
 
             // 设置窗口覆盖整个虚拟屏幕（包括负坐标区域）
-            Left = virtualLeft;
-            Top = virtualTop;
-            Width = virtualRight - virtualLeft;
-            Height = virtualBottom - virtualTop;
+            // Screen bounds are in pixels, window placement in device-independent units.
+            var dpi = VisualTreeHelper.GetDpi(this);
+            Left = virtualLeft / dpi.DpiScaleX;
+            Top = virtualTop / dpi.DpiScaleY;
+            Width = (virtualRight - virtualLeft) / dpi.DpiScaleX;
+            Height = (virtualBottom - virtualTop) / dpi.DpiScaleY;
 
             // 设置光标样式，让用户知道可以拖拽
             Cursor = System.Windows.Input.Cursors.Cross;
@@ -175,13 +177,15 @@ namespace TelteNia
                 }
                 
                 // 计算实际的屏幕坐标（加上虚拟屏幕的偏移）
-                double actualLeft = (int)rect.X + virtualLeft;
-                double actualTop = (int)rect.Y + virtualTop;
+                // The selection is in device-independent units, the capture in pixels.
+                var dpi = VisualTreeHelper.GetDpi(this);
+                double actualLeft = (int)(rect.X * dpi.DpiScaleX) + virtualLeft;
+                double actualTop = (int)(rect.Y * dpi.DpiScaleY) + virtualTop;
                 
                 int left = (int)actualLeft;
                 int top = (int)actualTop;
-                int width = (int)rect.Width;
-                int height = (int)rect.Height;
+                int width = (int)(rect.Width * dpi.DpiScaleX);
+                int height = (int)(rect.Height * dpi.DpiScaleY);
 
                 // 确保至少1x1像素
                 width = Math.Max(1, width);
