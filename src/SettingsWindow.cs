@@ -567,7 +567,7 @@ namespace TelteNia
 
         private void AutoStartCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            if (settings != null)
+            if (settings != null && !isInitializingUI)
             {
                 bool shouldAutoStart = AutoStartCheckBox.IsChecked ?? false;
                 settings.AutoStart = shouldAutoStart;
@@ -579,8 +579,10 @@ namespace TelteNia
                 }
                 catch (Exception ex)
                 {
-                    // 如果操作失败，回滚状态
+                    // 如果操作失败，回滚状态；回滚时不再触发本处理程序
+                    isInitializingUI = true;
                     AutoStartCheckBox.IsChecked = !shouldAutoStart;
+                    isInitializingUI = false;
                     settings.AutoStart = !shouldAutoStart;
                     UpdateStatus("设置开机启动失败: " + ex.Message, true);
                 }
