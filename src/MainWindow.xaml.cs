@@ -29,6 +29,7 @@ namespace TelteNia
         private ClipboardMonitor clipboardMonitor;
         private WordSelectionTranslator wordSelectionTranslator;
         private DispatcherTimer autoTranslateTimer;
+        private DispatcherTimer statusTimer;
         private bool isTopMost = false;
         private Settings appSettings;
         private static string logPath = "TelteNia_debug.log"; // 统一日志路径
@@ -201,7 +202,7 @@ namespace TelteNia
                 notifyIcon = new NotifyIcon();
                 
                 // 创建一个更好的系统托盘图标
-                var bitmap = new Bitmap(16, 16);
+                using var bitmap = new Bitmap(16, 16);
                 using (var graphics = Graphics.FromImage(bitmap))
                 {
                     graphics.Clear(System.Drawing.Color.Transparent);
@@ -307,7 +308,14 @@ namespace TelteNia
                 contextMenu.Items.Add($"❌ {Application.Current.Resources["ExitProgram"]?.ToString() ?? "退出程序"}", null, 
                     (s, e) => ExitApplication());
 
+                var oldMenu = notifyIcon.ContextMenuStrip;
                 notifyIcon.ContextMenuStrip = contextMenu;
+                // The old menu may be the one whose item is being clicked, so it is disposed once
+                // that click has been handled.
+                if (oldMenu != null)
+                {
+                    Dispatcher.BeginInvoke(new Action(oldMenu.Dispose));
+                }
             }
         }
 
@@ -786,8 +794,9 @@ namespace TelteNia
         {
             StatusText.Text = message;
             
-            // 3秒后恢复状态
-            var timer = new DispatcherTimer();
+            // 3秒后恢复状态；上一条状态的计时器作废，免得它提前恢复这一条
+            statusTimer?.Stop();
+            var timer = statusTimer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(3);
             timer.Tick += (s, e) => 
             {
@@ -875,12 +884,16 @@ namespace TelteNia
                     CopyButton.Foreground = System.Windows.Media.Brushes.LimeGreen;
                     
                     // Each copy starts its own 1.5 s timer. A quick second copy captures "✓" as
-                    // the original content, so the icon can end up showing "✓".
+                    // the original content; the first copy's timer restores the icon, so this
+                    // one leaves the content alone.
                     var timer = new DispatcherTimer();
                     timer.Interval = TimeSpan.FromSeconds(1.5);
                     timer.Tick += (s, args) => 
                     {
-                        CopyButton.Content = originalContent;
+                        if (!Equals(originalContent, "✓"))
+                        {
+                            CopyButton.Content = originalContent;
+                        }
                         CopyButton.Foreground = System.Windows.Media.Brushes.White;
                         timer.Stop();
                     };

@@ -69,6 +69,10 @@ namespace TelteNia
                 // Capture keeps move and up events arriving when the cursor leaves the window
                 // during a fast drag.
                 this.CaptureMouse();
+                // A drag whose release was lost with the capture left both attached; they are
+                // detached first so each stays attached once.
+                this.MouseMove -= Window_MouseMove;
+                this.MouseUp -= Window_MouseUp;
                 this.MouseMove += Window_MouseMove;
                 this.MouseUp += Window_MouseUp;
             }
@@ -300,9 +304,12 @@ namespace TelteNia
         }
         private void SetWallpaper(string imagePath)
         {
-            // Flags 0x01 and 0x02 write the change to the user profile and broadcast it; the
-            // return value is not checked.
-            SystemParametersInfo(20, 0, imagePath, 0x02 | 0x01); // SPI_SETDESKWALLPAPER
+            // Flags 0x01 and 0x02 write the change to the user profile and broadcast it; a zero
+            // return is a refusal, reported by the caller.
+            if (SystemParametersInfo(20, 0, imagePath, 0x02 | 0x01) == 0) // SPI_SETDESKWALLPAPER
+            {
+                throw new InvalidOperationException("系统拒绝更改桌面壁纸");
+            }
         }
     }
 }
